@@ -93,6 +93,9 @@ namespace MelleRa
                 psi.CreateNoWindow = true;
                 psi.UseShellExecute = false;
                 psi.WindowStyle = ProcessWindowStyle.Hidden;
+                // Windows will not remove a folder that is a process's working directory, so the
+                // shell starts from the temp folder rather than inherit this process's.
+                psi.WorkingDirectory = Path.GetTempPath();
                 Process.Start(psi);
             }
             catch (Exception ex)

@@ -1,6 +1,6 @@
 /*
  * Runs the built Uninstall.exe as a user would, from an install folder in a fresh temporary folder
- * that holds HOME and is the working directory, under mono, its dialogs answered with xdotool.
+ * that holds HOME, under mono, its dialogs answered with xdotool.
  */
 using System;
 using System.Diagnostics;
@@ -35,7 +35,9 @@ namespace MelleRa
             File.Copy(Path.Combine(Source, "src/bin/Debug/net48/Uninstall.exe"), exe);
 
             ProcessStartInfo psi = new ProcessStartInfo("mono", "\"" + exe + "\"");
-            psi.WorkingDirectory = root;
+            // The Start menu is taken from the working directory; without the items the program
+            // starts from its own folder, as a double-click does.
+            psi.WorkingDirectory = withItems ? root : Path.GetDirectoryName(exe);
             psi.Environment["HOME"] = Path.Combine(root, "home");
             if (withStubs)
             {
